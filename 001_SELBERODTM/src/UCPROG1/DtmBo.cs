@@ -2,23 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using CWGenericBase;
-using CWBaseUI;
-using FSBaseUI;
 using SELBERO.DTM.BusinessObject;
-using SELBERO.DTM.ChannelDeclaration;
 using SELBERO.DTM.CommunicationBase;
-using SELBERO.DTM.CommunicationFDT;
-using SELBERO.DTM.FdtMachine;
-using SELBERO.DTM.FdtWizard;
 using SELBERO.DTM.Printing;
-using SELBERO.DTM.Manager;
-using SELBERO.DTM.Manager.General;
 using SELBERO.DTM.General;
-using SELBERO.DTM.HardwareChannel;
-using SELBERO.DTM.UserInterface;
 using SELBERO.DTM.DeviceDescription;
-using SELBERO.DTM.Resources;
-using SELBERO.DTM.Services;
 using SELBERO.DTM.USB;
 
 namespace SELBERO.DTM.UCPROG1

@@ -1,10 +1,7 @@
 using System;
 using CWGenericBase;
-using CWGenericInterfaces;
 using SELBERO.DTM.CommunicationBase;
-using SELBERO.DTM.Channel.ModbusRTU;
 using SELBERO.DTM.General;
-using SELBERO.DTM.General.Comm;
 
 
 namespace SELBERO.DTM.UCPROG1

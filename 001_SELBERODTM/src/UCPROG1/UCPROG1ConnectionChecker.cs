@@ -108,7 +108,7 @@ namespace SELBERO.DTM.UCPROG1
 
             //make first transaction with command 0 - connect verification
             ret = ((DtmComm)m_Channel.CommModule).TransactionRequest(
-                               UCPROG1TransactionInfo.MakeTransaction(m_ConnectInfo, UCPROG1CMD.ConnectVerification, null),
+                               UCPROG1TransactionInfo.MakeTransaction(m_ConnectInfo, UCPROG1CMD.NOP, null),
                                new DelegateOnTransactionResponse(OnTransactionResponse));
 
             return ret;
@@ -207,7 +207,7 @@ namespace SELBERO.DTM.UCPROG1
 
             // A non-empty reply with no communication error ends the check as successful; the flag
             // then skips the retry block so no further request is sent.
-            if ((info.CommError == CWGenericBase.enumCommunicationError.Ok) && (info.CmdResponseData != null) && (info.CmdResponseData.Length>0))
+            if ((info.CommError == CWBaseDefinitions.COMMUNICATION_ERROR.NONE) && (info.CmdResponseData != null) && (info.CmdResponseData.Length>0))
             {
                 ConnectCheckDone(true);
                 sendfurthercmd = true;
@@ -254,7 +254,7 @@ namespace SELBERO.DTM.UCPROG1
                 // placed.
                 if ((cancel)
                     || (!((DtmComm)m_Channel.CommModule).TransactionRequest(
-                            UCPROG1TransactionInfo.MakeTransaction(m_ConnectInfo, UCPROG1CMD.ConnectVerification, null),
+                            UCPROG1TransactionInfo.MakeTransaction(m_ConnectInfo, UCPROG1CMD.NOP, null),
                             new DelegateOnTransactionResponse(OnTransactionResponse))))
                 {
                     ConnectCheckDone(false);

@@ -45,7 +45,7 @@ namespace SELBERO.DTM.UCPROG1
         {
             this.InitializeComponent();
 
-	        this.BackColor = UCPROG1.DtmConsts.CCOLOR_DEFBACKCOLOR;
+	        this.BackColor = DtmConsts.CCOLOR_DEFBACKCOLOR;
 			m_Timeout = timeout;
 
 			ctrlHeader.SetDeviceLogo(devicepicfilename);

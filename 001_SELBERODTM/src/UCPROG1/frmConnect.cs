@@ -39,7 +39,7 @@ namespace SELBERO.DTM.UCPROG1
 		{ 
 			this.InitializeComponent();
 
-	        this.BackColor = UCPROG1.DtmConsts.CCOLOR_DEFBACKCOLOR;
+	        this.BackColor = DtmConsts.CCOLOR_DEFBACKCOLOR;
 
 			ctrlHeader.SetDeviceLogo(devicepicfilename);
 			ctrlHeader.SetDeviceName(dtmname);

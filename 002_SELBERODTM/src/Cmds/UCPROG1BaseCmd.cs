@@ -54,6 +54,7 @@ namespace SELBERO.DTM.Cmds
 		public UCPROG1BaseCmd(BaseBo bo, string cmd, int var, params int[] vars)
 			: this(bo, var, vars)
 		{
+			m_Cmd = UCPROG1CMD.NULL;
 			m_StringCmd = cmd;
 		}
 
@@ -71,15 +72,15 @@ namespace SELBERO.DTM.Cmds
 		}
 
 		/// <summary>
-		/// STRING commands share one enum value, so the command text is appended to keep keys
-		/// distinct, e.g. "STRING_ABC".
+		/// String commands share the NULL enum value, so the command text is appended to keep keys
+		/// distinct, e.g. "NULL_ABC".
 		/// </summary>
 		public string Hashkey
 		{
 			get
 			{
 				string hash = m_Cmd.ToString();
-				if(m_Cmd == UCPROG1CMD.STRING)
+				if(m_Cmd == UCPROG1CMD.NULL)
 				{
 					hash=hash+"_"+m_StringCmd;
 				}
@@ -255,9 +256,9 @@ namespace SELBERO.DTM.Cmds
 			bool responseResult = false;
 			bool cbflag = false;
 			bool resetFlag = false;
-			if(info.CommError == UCPROG1ERRCODE.NONE)
+			if(info.CommError == CWBaseDefinitions.COMMUNICATION_ERROR.NONE)
 			{
-				if(info.CmdRequestData == null || (info.Cmd == UCPROG1CMD.STRING && info.StringCmd == info.CmdRequestData))
+				if(info.CmdRequestData == null || (info.Cmd == UCPROG1CMD.NULL && info.StringCmd == info.CmdRequestData))
 				{
 					resetFlag = SetCmdData(info.CmdResponseData);
 					responseResult = resetFlag;

@@ -33,7 +33,7 @@ namespace SELBERO.DTM.Cmds
 				{
 					if(i==0)
 					{
-						var.Value = ToolFunctions.ToInt(ToolFunctions.NextString(ref data, ","));
+						var.Value = ToolFunctions.ToInt(UCPROG1ToolFunctions.NextString(ref data, ","));
 					}
 					else
 					{

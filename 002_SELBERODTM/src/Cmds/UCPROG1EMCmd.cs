@@ -37,23 +37,23 @@ namespace SELBERO.DTM.Cmds
 			final = true;
 			string comm;
 
-			comm = ToolFunctions.NextString(ref data, ",").ToUpper();
+			comm = UCPROG1ToolFunctions.NextString(ref data, ",").ToUpper();
 			switch(comm)
 			{
 				case "PT1":
 				{
 					emmode = 1;
 					// Assumes every bound variable exists; a missing one throws here.
-					Bo.GetObject(CWBaseDefinitions.DATASET.ONLINE, (int)VarList[CVARIND_PT1_W]).Value = ToolFunctions.ToInt(ToolFunctions.NextString(ref data, ","));
-					Bo.GetObject(CWBaseDefinitions.DATASET.ONLINE, (int)VarList[CVARIND_PT1_D]).Value = ToolFunctions.ToInt(ToolFunctions.NextString(ref data, ","));
-					Bo.GetObject(CWBaseDefinitions.DATASET.ONLINE, (int)VarList[CVARIND_PT1_C]).Value = ToolFunctions.ToInt(ToolFunctions.NextString(ref data, ","));
+					Bo.GetObject(CWBaseDefinitions.DATASET.ONLINE, (int)VarList[CVARIND_PT1_W]).Value = ToolFunctions.ToInt(UCPROG1ToolFunctions.NextString(ref data, ","));
+					Bo.GetObject(CWBaseDefinitions.DATASET.ONLINE, (int)VarList[CVARIND_PT1_D]).Value = ToolFunctions.ToInt(UCPROG1ToolFunctions.NextString(ref data, ","));
+					Bo.GetObject(CWBaseDefinitions.DATASET.ONLINE, (int)VarList[CVARIND_PT1_C]).Value = ToolFunctions.ToInt(UCPROG1ToolFunctions.NextString(ref data, ","));
 				}
 					break;
 				case "MXN":
 				{
 					emmode = 2;
-					Bo.GetObject(CWBaseDefinitions.DATASET.ONLINE, (int)VarList[CVARIND_MXN_M]).Value = ToolFunctions.ToInt(ToolFunctions.NextString(ref data, ","));
-					Bo.GetObject(CWBaseDefinitions.DATASET.ONLINE, (int)VarList[CVARIND_MXN_N]).Value = ToolFunctions.ToInt(ToolFunctions.NextString(ref data, ","));
+					Bo.GetObject(CWBaseDefinitions.DATASET.ONLINE, (int)VarList[CVARIND_MXN_M]).Value = ToolFunctions.ToInt(UCPROG1ToolFunctions.NextString(ref data, ","));
+					Bo.GetObject(CWBaseDefinitions.DATASET.ONLINE, (int)VarList[CVARIND_MXN_N]).Value = ToolFunctions.ToInt(UCPROG1ToolFunctions.NextString(ref data, ","));
 				}
 					break;
 			}

@@ -55,8 +55,8 @@ namespace SELBERO.DTM.Cmds
 					default:
 					{
 						var.Value = 0;
-						varon.Value = ToolFunctions.ToInt(ToolFunctions.NextString(ref data, ","));
-						varoff.Value = ToolFunctions.ToInt(ToolFunctions.NextString(ref data, ","));
+						varon.Value = ToolFunctions.ToInt(UCPROG1ToolFunctions.NextString(ref data, ","));
+						varoff.Value = ToolFunctions.ToInt(UCPROG1ToolFunctions.NextString(ref data, ","));
 						break;
 					}
 				}						

@@ -33,7 +33,7 @@ namespace SELBERO.DTM.Cmds
 				CWGenericBase.CWGenericDataType var = Bo.GetObject(CWBaseDefinitions.DATASET.ONLINE, (int)VarList[i]);
 				if(var != null)
 				{
-					var.Value = ToolFunctions.ToInt(ToolFunctions.NextString(ref data, ","));
+					var.Value = ToolFunctions.ToInt(UCPROG1ToolFunctions.NextString(ref data, ","));
 				}
 				else
 				{

@@ -24,7 +24,7 @@ namespace SELBERO.DTM.General
                         data = data.Substring(1);
                         negflag = true;
                     }
-                    intpart = ToolFunctions.ToInt(ToolFunctions.NextString(ref data, @"."));
+                    intpart = ToolFunctions.ToInt(UCPROG1ToolFunctions.NextString(ref data, @"."));
                     if (data != "")
                     {
                         if (data.Length > 1)

@@ -118,15 +118,15 @@ namespace SELBERO.DTM.UCPROG1
         }
 
         /// <summary>
-        /// Key for this transaction: the command name, plus the string command for RDCMD, so RDCMD
-        /// requests with different string commands get separate keys.
+        /// Key for this transaction: the command name, plus the string command for NULL, so string
+        /// command requests with different string commands get separate keys.
         /// </summary>
         public string Hashkey
         {
             get
             {
                 string hash = m_Cmd.ToString();
-                if (m_Cmd == UCPROG1CMD.RDCMD)
+                if (m_Cmd == UCPROG1CMD.NULL)
                 {
                     hash = hash + "_" + m_StringCmd;
                 }

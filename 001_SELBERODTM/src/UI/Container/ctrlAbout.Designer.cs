@@ -8,7 +8,7 @@ namespace SELBERO.DTM.UI.Container
     /// <summary>
     /// Summary description for ctrlAbout.
     /// </summary>
-    [System.Runtime.InteropServices.ProgId("PFUCPROG1USBDtm.AboutControl"),
+    [System.Runtime.InteropServices.ProgId("QuasaVik.AboutControl"),
     System.Runtime.InteropServices.Guid("FFECA429-BA4C-4778-85EB-FE2C972B1321"),
     System.Runtime.InteropServices.ComVisible(true)]
     public class ctrlAbout : PF.BaseUi.UI.Container.ctrlBaseContainerWithTree
@@ -44,7 +44,7 @@ namespace SELBERO.DTM.UI.Container
             //initialize
             SetWriteMenu(VAR.MenuAbout.ToString());
             //set header and button info
-            SetHeaderVariables(VAR.VarDeviceName.ToString(), VAR.LabelDeviceDescription.ToString(), VAR.VarDevicePicture.ToString());
+            SetHeaderVariables(VAR.VarDtmDeviceName.ToString(), VAR.LabelDeviceDescription.ToString(), VAR.VarDtmPicturePath.ToString());
             SetButttonVariables(VAR.ButtonClose.ToString(), "", "", "");
 
             //set control background color
@@ -52,10 +52,10 @@ namespace SELBERO.DTM.UI.Container
 
             //display part
             ctrlDisplayAbout.SetDisplayName(VAR.MenuAbout.ToString());
-            ctrlDisplayAbout.VariableLabelDevice = VAR.VarDeviceGroup.ToString();
-            ctrlDisplayAbout.VariableDevice = VAR.VarDeviceGroup.ToString();
-            ctrlDisplayAbout.VariableVersion = VAR.VarDtmVersion.ToString();
-            ctrlDisplayAbout.VariableBuildDate = VAR.VarDtmBuildDate.ToString();
+            ctrlDisplayAbout.VariableLabelDevice = VAR.VarDTMName.ToString();
+            ctrlDisplayAbout.VariableDevice = VAR.VarDTMName.ToString();
+            ctrlDisplayAbout.VariableVersion = VAR.VarDTMVersion.ToString();
+            ctrlDisplayAbout.VariableBuildDate = VAR.VarDTMDate.ToString();
         }
 
         /// <summary> 

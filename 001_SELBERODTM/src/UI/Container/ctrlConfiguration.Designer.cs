@@ -8,7 +8,7 @@ namespace SELBERO.DTM.UI.Container
     /// <summary>
     /// Summary description for ctrlConfiguration.
     /// </summary>
-    [System.Runtime.InteropServices.ProgId("PFUCPROG1USBDtm.ConfigurationControl"),
+    [System.Runtime.InteropServices.ProgId("QuasaVik.ConfigurationControl"),
     System.Runtime.InteropServices.Guid("79E57C09-A929-4918-8EDB-B2DFD474A3E0"),
     System.Runtime.InteropServices.ComVisible(true)]
     public class ctrlConfiguration : PF.BaseUi.UI.Container.ctrlBaseContainerWithTree
@@ -50,15 +50,15 @@ namespace SELBERO.DTM.UI.Container
             AddTreeItem(VAR.MenuAbout.ToString(), 0);
 
             //set header and button info
-            SetHeaderVariables(VAR.VarDeviceName.ToString(), VAR.LabelDeviceDescription.ToString(), VAR.VarDevicePicture.ToString());
+            SetHeaderVariables(VAR.VarDtmDeviceName.ToString(), VAR.LabelDeviceDescription.ToString(), VAR.VarDtmPicturePath.ToString());
             SetButttonVariables(VAR.ButtonClose.ToString(), VAR.ButtonApply.ToString(), VAR.ButtonDiscard.ToString(), VAR.ButtonDefault.ToString());
 
             //display part
             ctrlDisplayAbout.SetDisplayName(VAR.MenuAbout.ToString());
-            ctrlDisplayAbout.VariableLabelDevice = VAR.VarDeviceGroup.ToString();
-            ctrlDisplayAbout.VariableDevice = VAR.VarDeviceGroup.ToString();
-            ctrlDisplayAbout.VariableVersion = VAR.VarDtmVersion.ToString();
-            ctrlDisplayAbout.VariableBuildDate = VAR.VarDtmBuildDate.ToString();
+            ctrlDisplayAbout.VariableLabelDevice = VAR.VarDTMName.ToString();
+            ctrlDisplayAbout.VariableDevice = VAR.VarDTMName.ToString();
+            ctrlDisplayAbout.VariableVersion = VAR.VarDTMVersion.ToString();
+            ctrlDisplayAbout.VariableBuildDate = VAR.VarDTMDate.ToString();
 
             ctrlDisplayDeviceInfo.OnChanged += new SELBERO.BaseUI.DelegateOnChanged(OnDisplayChanged);
             ctrlDisplayConfiguration.OnChanged += new SELBERO.BaseUI.DelegateOnChanged(OnDisplayChanged);

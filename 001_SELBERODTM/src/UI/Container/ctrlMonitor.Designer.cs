@@ -8,7 +8,7 @@ namespace SELBERO.DTM.UI.Container
 	/// <summary>
 	/// Summary description for ctrlMonitor.
 	/// </summary>
-	[System.Runtime.InteropServices.ProgId("PFUCPROG1USBDtm.MonitorControl"),
+	[System.Runtime.InteropServices.ProgId("QuasaVik.MonitorControl"),
 	System.Runtime.InteropServices.Guid("D6187DAE-53F5-49AA-B4D4-210635E46C41"),
 	System.Runtime.InteropServices.ComVisible(true)]
     public class ctrlMonitor : SELBERO.BaseUI.Container.FDTBaseContainerControl
@@ -44,7 +44,7 @@ namespace SELBERO.DTM.UI.Container
             this.BackColor = DtmConsts.CCOLOR_DEFBACKCOLOR;
 
             btMonitorClear.VariableName = VAR.ButtonClear.ToString();
-            this.lstLog.VariableName = VAR.VarLogLine.ToString();
+            this.lstLog.VariableName = VAR.VarLog.ToString();
         }
 
         /// <summary> 

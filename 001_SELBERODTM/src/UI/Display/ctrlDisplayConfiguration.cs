@@ -31,14 +31,14 @@ namespace SELBERO.DTM.UI.Display
 			cmbSerialPort.VariableName = DTM.UCPROG1.VAR.VarSerialPort.ToString();
 			// The entries in the list come from a separate items variable, and the selected value
 			// is written back to the port variable.
-			cmbSerialPort.ItemVariable = DTM.UCPROG1.VAR.VarSerialPortItems.ToString();
+			cmbSerialPort.ItemVariable = DTM.UCPROG1.VAR.VarAvailablePorts.ToString();
 			// The handler is attached after the bindings are set, so it sees the final variable
 			// names.
 			cmbSerialPort.OnChanged += new DelegateOnChanged(OnVarChanged);
 
 			// This replaces the designer's placeholder name, so the button is bound to the refresh
 			// action.
-			btRefreshPorts.VariableName = DTM.UCPROG1.VAR.ButtonRefreshUSBPorts.ToString();
+			btRefreshPorts.VariableName = DTM.UCPROG1.VAR.VarScanForPorts.ToString();
 
 			lblHeadlinePhysicalLayer.VariableName = DTM.UCPROG1.VAR.LabelPhysicalLayer.ToString();
 			lblPhsicInfo.VariableName = DTM.UCPROG1.VAR.LabelPhysicalLayerDescription.ToString();

@@ -6,8 +6,6 @@ using System.Runtime.InteropServices;
 
 using SELBERO.BaseUI;
 using SELBERO.BaseUI.GenericControl;
-using SELBERO.PF.Base;
-using SELBERO.PF.BaseUi.Inspector;
 using SELBERO.PF.BaseUi.UI.Display;
 using SELBERO.DTM.UCPROG1;
 
