@@ -193,6 +193,10 @@ namespace SELBERO.DTM.Cmds
 				{
 					cmdString = m_StringCmd+"="+cmdString;
 				}
+				else
+				{
+					cmdString = m_StringCmd;
+				}
 				if(m_WriteTimeout == 0)
 				{
 					trsn =UCPROG1TransactionInfo.MakeTransaction(commref, m_Cmd, m_StringCmd, cmdString);

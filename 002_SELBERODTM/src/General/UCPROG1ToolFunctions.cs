@@ -55,17 +55,19 @@ namespace SELBERO.DTM.General
 
         /// <summary>
         /// Formats with up to two truncated decimals and drops a zero fraction: 3.456 gives "3.45",
-        /// 3.0 gives "3". Negative fractions keep a minus sign from ToString("00"), e.g. "-1.-50".
+        /// 3.0 gives "3", -1.5 gives "-1.50".
         /// </summary>
         internal static string FloatToUCPROG1String(float data)
         {
             string toret = "";
             int intpart = 0;
             int decpart = 0;
+            bool negflag = data < 0;
             try
             {
+                data = Math.Abs(data);
                 intpart = (int)data;
-                decpart = (int)((data - intpart) * 100f);
+                decpart = (int)(((decimal)data - intpart) * 100);
                 toret = decpart.ToString("00").Trim();
                 if (toret.Length > 1)
                 {
@@ -79,7 +81,7 @@ namespace SELBERO.DTM.General
                 {
                     toret = "." + toret;
                 }
-                toret = intpart.ToString() + toret;
+                toret = (negflag ? "-" : "") + intpart.ToString() + toret;
             }
             catch
             {
