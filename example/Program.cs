@@ -237,11 +237,14 @@ namespace UCPROG1Frame
 					break;
 				case "doc":
 					if (NeedId(arg, out id))
-						Console.WriteLine(m_Dtm.GetDocumentation(id));
+						Console.WriteLine(m_Dtm.GetDocumentation(id) is string doc && doc != "" ? doc : "function " + id + " has no documentation");
 					break;
 				case "tag":
-					Console.WriteLine("set tag: {0}", m_Dtm.SetParameters("", "<FDT xmlns=\"x-schema:DTMParameterSchema.xml\" " +
-						"xmlns:fdt=\"x-schema:FDTDataTypesSchema.xml\"><DtmDevice fdt:tag=\"" + SecurityElement.Escape(arg) + "\"/></FDT>"));
+					if (arg == "")
+						Console.WriteLine("a tag text is missing");
+					else
+						Console.WriteLine("set tag: {0}", m_Dtm.SetParameters("", "<FDT xmlns=\"x-schema:DTMParameterSchema.xml\" " +
+							"xmlns:fdt=\"x-schema:FDTDataTypesSchema.xml\"><DtmDevice fdt:tag=\"" + SecurityElement.Escape(arg) + "\"/></FDT>"));
 					break;
 				case "open":
 					if (NeedId(arg, out id))
@@ -251,10 +254,12 @@ namespace UCPROG1Frame
 					Connect(arg);
 					break;
 				case "send":
-					Send(arg);
+					if (NeedConnection())
+						Send(arg);
 					break;
 				case "validate":
-					Validate(arg);
+					if (NeedConnection())
+						Validate(arg);
 					break;
 				case "disconnect":
 					Console.WriteLine("disconnect: {0}", m_Child.Disconnect());
@@ -271,6 +276,14 @@ namespace UCPROG1Frame
 			bool bResult = int.TryParse(arg, out id);
 			if (!bResult)
 				Console.WriteLine("a function id is missing");
+			return bResult;
+		}
+
+		private bool NeedConnection()
+		{
+			bool bResult = m_Child.CommModule.CommunicationReference != "";
+			if (!bResult)
+				Console.WriteLine("the child is not connected; connect first");
 			return bResult;
 		}
 

@@ -22,10 +22,10 @@ namespace UCPROG1Tests
 		public CWGenericDataType Work(int id) { return GetObject(DATASET.DATASET_WORK, id); }
 	}
 
-	/// <summary>A device DTM "Dev" on a recording frame whose comm module counts disconnects.</summary>
+	/// <summary>A device DTM (labels in devicedata/) on a recording frame whose comm module counts disconnects.</summary>
 	public class TestDtm : CWBaseDTM
 	{
-		public static readonly string Data = MakeData();
+		public static readonly string Data = Path.Combine(Path.GetDirectoryName(typeof(TestDtm).Assembly.Location), "devicedata");
 		public readonly RecordingFrame Rec = new RecordingFrame();
 		public int Disconnects;
 
@@ -34,20 +34,9 @@ namespace UCPROG1Tests
 			InitializeComponents(new Comm { Dtm = this }, new TestBo(Data));
 			Environment("T", Rec);
 			CommModule.CommunicationReference = "REF";
-			Assert.True(InitNew("Dev"));
 		}
 
 		public override string DtmDataPath { get { return Data; } }
-		protected override bool CheckLicense(string name) { return true; }
-
-		private static string MakeData()
-		{
-			string dir = Path.Combine(Path.GetTempPath(), "LibraryTests_" + System.Diagnostics.Process.GetCurrentProcess().Id);
-			Directory.CreateDirectory(dir);
-			File.WriteAllText(Path.Combine(dir, "Labels.txt"), "MsgInvalid=[%s1] %s2\nActOk=done\nActFail=failed\n");
-			File.WriteAllText(Path.Combine(dir, "DeviceDescription.xml"), "<Devices><Device name=\"Dev\"/></Devices>");
-			return dir;
-		}
 
 		private class Comm : CWBaseComm
 		{
@@ -531,7 +520,7 @@ namespace UCPROG1Tests
 			TestDtm dtm = new TestDtm();
 			Assert.Equal(ok, Validate(dtm, devid, search, readid, TBLOCK_STATE.TBLOCK_STATE_END));
 			Assert.Equal(ok ? 0 : 1, dtm.Disconnects);
-			Assert.Equal(ok ? new string[0] : new[] { "[Dev] Device ID(" + readid + ") invalid" }, dtm.Rec.Errors);
+			Assert.Equal(ok ? new string[0] : new[] { "[] Device ID(" + readid + ") invalid" }, dtm.Rec.Errors);
 		}
 
 		[Fact]
