@@ -94,11 +94,14 @@ namespace SELBERO.DTM.General
 			return resource.GetLabel(id, "");
 		}
 
-		/// <summary>A form's label (keyed form.control), its %s1, %s2... replaced by the '|'-separated parameters.</summary>
+		/// <summary>
+		/// A form's label (keyed form.control), its %s1, %s2... replaced by the '|'-separated
+		/// parameters; without parameters it stays a template.
+		/// </summary>
 		public static string GetLabel(PacResource resource, string formId, string ctrlId, string def, string param, bool bFlag)
 		{
 			string text = resource.GetLabel(formId != "" ? formId + "." + ctrlId : ctrlId, def);
-			string[] parts = param.Split('|');
+			string[] parts = param != "" ? param.Split('|') : new string[0];
 			for (int i = parts.Length; i > 0; i--)
 				text = text.Replace("%s" + i, parts[i - 1]);
 			return text;

@@ -240,7 +240,7 @@ namespace UCPROG1Tests
 				Form form = WaitForForm("frmConnect");
 				Assert.True(m_Requests.Count >= 4);
 				Assert.Equal("Connecting - UC-PROG1-USB", (string)form.Invoke(new Func<string>(() => form.Text)));
-				DtmFixture.WaitFor(() => Text(form, "lblRetries").StartsWith("Waiting: "));
+				DtmFixture.WaitFor(() => System.Text.RegularExpressions.Regex.IsMatch(Text(form, "lblRetries"), @"^Waiting: \d+$"));
 				form.Invoke(new Action(() => ((Button)form.Controls["btCancel"]).PerformClick()));
 				DtmFixture.WaitFor(() => frames.Count == 1);
 				Assert.Contains("<fdt:CommunicationError communicationError=\"noConnection\"/>", frames[0]);
