@@ -10,7 +10,7 @@ namespace SELBERO.DTM.USB
 	/// <summary>Result of a raw read from a HID device.</summary>
 	public class HidDeviceData
 	{
-		public enum ReadStatus { Success, WaitTimedOut, WaitFail, NoDataRead, ReadError, NotConnected }
+		public enum ReadStatus { Success, WaitTimedOut, NotConnected }
 
 		public HidDeviceData(ReadStatus status) : this(null, status) { }
 
@@ -32,8 +32,6 @@ namespace SELBERO.DTM.USB
 		/// <summary>A report built from bytes (status Success).</summary>
 		public HidReport(byte[] data) : this(data, HidDeviceData.ReadStatus.Success) { }
 
-		public HidReport(HidDeviceData deviceData) : this(deviceData.Data, deviceData.Status) { }
-
 		public HidReport(byte[] data, HidDeviceData.ReadStatus status)
 		{
 			Data = data;
@@ -44,9 +42,9 @@ namespace SELBERO.DTM.USB
 		public HidDeviceData.ReadStatus ReadStatus { get; private set; }
 	}
 
-	public enum DeviceMode { NonOverlapped = 0, Overlapped = 1, NonOverlappedTimeout = 2 }
+	public enum DeviceMode { NonOverlappedTimeout }
 
-	public enum ShareMode { Exclusive = 0, ShareRead = 1, ShareWrite = 2 }
+	public enum ShareMode { Exclusive }
 
 	public class HidDeviceAttributes
 	{
@@ -71,7 +69,6 @@ namespace SELBERO.DTM.USB
 		{
 			SerialNumber = serialNumber;
 			Attributes = new HidDeviceAttributes(SimulatedAdapter.VendorId, SimulatedAdapter.ProductId, version);
-			DevicePath = string.Format("\\\\?\\hid#vid_{0:x4}&pid_{1:x4}#{2}", SimulatedAdapter.VendorId, SimulatedAdapter.ProductId, serialNumber);
 		}
 
 		/// <summary>A second handle on the same device.</summary>
@@ -80,10 +77,8 @@ namespace SELBERO.DTM.USB
 			if (device == null) { throw new ArgumentNullException("device"); }
 			SerialNumber = device.SerialNumber;
 			Attributes = device.Attributes;
-			DevicePath = device.DevicePath;
 		}
 
-		public string DevicePath { get; private set; }
 		public HidDeviceAttributes Attributes { get; private set; }
 		public string SerialNumber { get; private set; }
 		public bool IsOpen { get; private set; }
