@@ -287,31 +287,43 @@ namespace UCPROG1Frame
 			return bResult;
 		}
 
+		/// <summary>The window class of a function: the one with the ProgId the function names; null when none.</summary>
+		public static Type WindowType(DtmMain dtm, int functionId, out string name)
+		{
+			XElement function = XDocument.Parse(dtm.GetFunctions("")).Descendants("Function").FirstOrDefault(f => (int)f.Attribute("id") == functionId);
+			string progId = function != null ? (string)function.Attribute("progId") : "";
+			name = function != null ? (string)function.Attribute("name") : "";
+			return progId == "" ? null : typeof(DtmMain).Assembly.GetTypes().FirstOrDefault(t => t.GetCustomAttributes(typeof(System.Runtime.InteropServices.ProgIdAttribute), false)
+				.Cast<System.Runtime.InteropServices.ProgIdAttribute>().Any(a => a.Value == progId));
+		}
+
+		/// <summary>Creates the window of a type, hands its control the DTM and shows it.</summary>
+		public static Form ShowWindow(Type type, string name, DtmMain dtm)
+		{
+			FDTBaseContainerControl control = (FDTBaseContainerControl)Activator.CreateInstance(type);
+			Form form = new Form { Text = name, ClientSize = control.Size };
+			control.Dock = DockStyle.Fill;
+			form.Controls.Add(control);
+			control.Init(dtm);
+			form.Show();
+			return form;
+		}
+
 		/// <summary>Shows the window of the function's ProgId on a thread of its own.</summary>
 		private void Open(int functionId)
 		{
-			XElement function = XDocument.Parse(m_Dtm.GetFunctions("")).Descendants("Function").FirstOrDefault(f => (int)f.Attribute("id") == functionId);
-			string progId = function != null ? (string)function.Attribute("progId") : "";
-			Type type = typeof(DtmMain).Assembly.GetTypes().FirstOrDefault(t => t.GetCustomAttributes(typeof(System.Runtime.InteropServices.ProgIdAttribute), false)
-				.Cast<System.Runtime.InteropServices.ProgIdAttribute>().Any(a => a.Value == progId));
-			if (progId == "" || type == null)
+			string name;
+			Type type = WindowType(m_Dtm, functionId, out name);
+			if (type == null)
 			{
 				Console.WriteLine("function {0} has no window", functionId);
 				return;
 			}
-			Thread thread = new Thread(() =>
-			{
-				FDTBaseContainerControl control = (FDTBaseContainerControl)Activator.CreateInstance(type);
-				Form form = new Form { Text = (string)function.Attribute("name"), ClientSize = control.Size };
-				control.Dock = DockStyle.Fill;
-				form.Controls.Add(control);
-				control.Init(m_Dtm);
-				Application.Run(form);
-			});
+			Thread thread = new Thread(() => Application.Run(ShowWindow(type, name, m_Dtm)));
 			thread.SetApartmentState(ApartmentState.STA);
 			thread.IsBackground = true;
 			thread.Start();
-			Console.WriteLine("opened {0}", progId);
+			Console.WriteLine("opened {0}", name);
 		}
 
 		private void Connect(string deviceType)

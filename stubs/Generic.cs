@@ -468,7 +468,6 @@ namespace CWGenericBase
 		public CWBaseBusinessObject BOModule { get; private set; }
 		public CommConfiguration Configuration { get; private set; }
 		public string CommunicationReference { get; set; }
-		public FDT_STATE State { get; private set; }
 
 		internal void Initialize(CWBaseDTM dtm, CWBaseBusinessObject bo)
 		{
@@ -487,7 +486,6 @@ namespace CWGenericBase
 
 		protected void FDTStateChangeRequest(FDT_STATE state)
 		{
-			State = state;
 			DTMModule.Events.OnOnlineStateChanged(state);
 		}
 	}

@@ -27,13 +27,19 @@ namespace UCPROG1Tests
 			return f;
 		}
 
-		/// <summary>A transaction through the comm module, as the channel and the connection check place it.</summary>
-		private static UCPROG1TransactionInfo Request(DtmFixture f, UCPROG1TransactionInfo info)
+		/// <summary>Places a transaction at the comm module, as the channel and the connection check do.</summary>
+		private static ManualResetEvent Place(DtmFixture f, UCPROG1TransactionInfo info)
 		{
 			ManualResetEvent done = new ManualResetEvent(false);
 			MethodInfo request = typeof(DtmComm).GetMethod("TransactionRequest", BindingFlags.NonPublic | BindingFlags.Instance);
 			Assert.True((bool)request.Invoke(f.Dtm.CommModule, new object[] { info, new DelegateOnTransactionResponse(i => done.Set()) }));
-			Assert.True(done.WaitOne(30000));
+			return done;
+		}
+
+		/// <summary>A transaction through the comm module, once its response has come.</summary>
+		private static UCPROG1TransactionInfo Request(DtmFixture f, UCPROG1TransactionInfo info)
+		{
+			Assert.True(Place(f, info).WaitOne(30000));
 			return info;
 		}
 
@@ -159,10 +165,8 @@ namespace UCPROG1Tests
 				SimulatedAdapter.ReplyFunction = r => new byte[0][];
 				foreach (int timeout in new[] { -1, 11000 })
 				{
-					ManualResetEvent done = new ManualResetEvent(false);
 					UCPROG1TransactionInfo info = UCPROG1TransactionInfo.MakeTransaction("", UCPROG1CMD.RD, "", null, timeout);
-					MethodInfo request = typeof(DtmComm).GetMethod("TransactionRequest", BindingFlags.NonPublic | BindingFlags.Instance);
-					request.Invoke(f.Dtm.CommModule, new object[] { info, new DelegateOnTransactionResponse(i => done.Set()) });
+					ManualResetEvent done = Place(f, info);
 					Form form = WaitForForm("frmCommunicationActive");
 					Assert.Equal("Communication active - UC-PROG1-USB", (string)form.Invoke(new Func<string>(() => form.Text)));
 					if (timeout > 0)

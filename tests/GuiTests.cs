@@ -1,13 +1,11 @@
 using System;
 using System.Linq;
-using System.Runtime.InteropServices;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using System.Xml.Linq;
 using CWBaseDefinitions;
-using SELBERO.BaseUI.Container;
 using SELBERO.DTM.UCPROG1;
+using UCPROG1Frame;
 using Xunit;
 
 namespace UCPROG1Tests
@@ -18,16 +16,10 @@ namespace UCPROG1Tests
 		/// <summary>Opens the window of a function as the example frame does and shows it.</summary>
 		private static Form Open(DtmFixture f, int functionId)
 		{
-			string progId = (string)XDocument.Parse(f.Dtm.GetFunctions("")).Descendants("Function")
-				.Single(e => (int)e.Attribute("id") == functionId).Attribute("progId");
-			Type type = typeof(DtmMain).Assembly.GetTypes().Single(t => t.GetCustomAttributes(typeof(ProgIdAttribute), false)
-				.Cast<ProgIdAttribute>().Any(a => a.Value == progId));
-			FDTBaseContainerControl control = (FDTBaseContainerControl)Activator.CreateInstance(type);
-			Form form = new Form { ClientSize = control.Size };
-			control.Dock = DockStyle.Fill;
-			form.Controls.Add(control);
-			control.Init(f.Dtm);
-			form.Show();
+			string name;
+			Type type = Program.WindowType(f.Dtm, functionId, out name);
+			Assert.NotNull(type);
+			Form form = Program.ShowWindow(type, name, f.Dtm);
 			Application.DoEvents();
 			return form;
 		}
