@@ -165,7 +165,10 @@ namespace UCPROG1Frame
 				Console.WriteLine("usage: UCPROG1Frame.exe PROJECTFILE");
 				return 1;
 			}
-			return new Program().Run(args[0], Console.In) ? 0 : 1;
+			int toret = new Program().Run(args[0], Console.In) ? 0 : 1;
+			// A window the DTM still shows (such as the connect window) runs on a foreground thread of its own.
+			Environment.Exit(toret);
+			return toret;
 		}
 
 		public bool Run(string projectFile, TextReader input)
@@ -266,7 +269,7 @@ namespace UCPROG1Frame
 					break;
 				default:
 					Console.WriteLine("unknown command '{0}'; commands: info, params, functions, invoke ID, doc ID, tag TEXT, open ID, " +
-						"connect [deviceType], send CMD [DATA], validate ID[|ID...], disconnect, quit", command);
+						"connect [deviceType], send CMD[:TIMEOUT] [DATA], validate ID[|ID...], disconnect, quit", command);
 					break;
 			}
 		}
@@ -337,16 +340,24 @@ namespace UCPROG1Frame
 			Console.WriteLine("connect: {0}", m_Child.Connect(deviceType));
 		}
 
+		/// <summary>send CMD[:TIMEOUT] [DATA]; without a timeout (0) the DTM takes its default.</summary>
 		private void Send(string arg)
 		{
 			string[] parts = arg.Split(new[] { ' ' }, 2);
+			string[] command = parts[0].Split(new[] { ':' }, 2);
 			UCPROG1CMD cmd;
-			if (!Enum.TryParse(parts[0], true, out cmd) || parts[0] == "")
+			int timeout = 0;
+			if (!Enum.TryParse(command[0], true, out cmd) || command[0] == "")
 			{
-				Console.WriteLine("unknown command '{0}'", parts[0]);
+				Console.WriteLine("unknown command '{0}'", command[0]);
 				return;
 			}
-			UCPROG1TransactionInfo info = UCPROG1TransactionInfo.MakeTransaction(m_Child.CommModule.CommunicationReference, cmd, "", parts.Length > 1 ? parts[1] : null);
+			if (command.Length > 1 && !int.TryParse(command[1], out timeout))
+			{
+				Console.WriteLine("the timeout '{0}' is no number of milliseconds", command[1]);
+				return;
+			}
+			UCPROG1TransactionInfo info = UCPROG1TransactionInfo.MakeTransaction(m_Child.CommModule.CommunicationReference, cmd, "", parts.Length > 1 ? parts[1] : null, timeout);
 			Console.WriteLine("send: {0}", m_Child.Send(info));
 		}
 

@@ -486,6 +486,7 @@ namespace SELBERO.PF.BaseUi.UI.Container
 		private readonly TreeView m_Tree = new TreeView();
 		private readonly FlowLayoutPanel m_Buttons = new FlowLayoutPanel();
 		private readonly BaseButton[] m_ButtonList = new BaseButton[4];
+		private BaseBo m_Bo;
 
 		public ctrlBaseContainerWithTree(string name)
 		{
@@ -505,6 +506,7 @@ namespace SELBERO.PF.BaseUi.UI.Container
 				m_Buttons.Controls.Add(m_ButtonList[i]);
 			}
 			m_ButtonList[0].Click += (s, e) => { Form form = FindForm(); if (form != null) form.Close(); };
+			m_ButtonList[1].Click += (s, e) => Binder.Write(m_Bo, "VarResetDtmToDefaults", 1); // the DTM's own reset
 			Controls.AddRange(new Control[] { pnlMain, m_Tree, m_Buttons, m_Header });
 		}
 
@@ -543,6 +545,7 @@ namespace SELBERO.PF.BaseUi.UI.Container
 
 		internal override void OnInit(BaseBo bo)
 		{
+			m_Bo = bo;
 			SetNodeTexts(m_Tree.Nodes, bo);
 			if (m_Tree.Nodes.Count > 0)
 			{

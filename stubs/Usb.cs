@@ -139,7 +139,8 @@ namespace SELBERO.DTM.USB
 
 	/// <summary>
 	/// The simulated UC-PROG1 adapters. UCPROG1_SIM_DEVICES lists them ("serial[:version];..."),
-	/// UCPROG1_SIM_REPLIES names the file with the replies ("request=reply", "\r" for a CR).
+	/// UCPROG1_SIM_REPLIES names the file with the replies ("request=reply", "\r" for a CR; the
+	/// request alone: no answer).
 	/// </summary>
 	public static class SimulatedAdapter
 	{
@@ -164,10 +165,11 @@ namespace SELBERO.DTM.USB
 
 		/// <summary>Frames a reply text into 64-byte input reports: [0] 0, [1] count, [2] index from 1,
 		/// [3] payload length, [4] code, payload from [5]. The text gets a closing CR; "" gives one
-		/// report of length 0 without CR.</summary>
+		/// report of length 0 without CR; null gives no report (no answer).</summary>
 		public static byte[][] FrameReply(string reply, byte code)
 		{
-			byte[] payload = reply == null || reply == "" ? new byte[0] : s_Encoding.GetBytes(reply + "\r");
+			if (reply == null) { return new byte[0][]; }
+			byte[] payload = reply == "" ? new byte[0] : s_Encoding.GetBytes(reply + "\r");
 			int count = Math.Max(1, (payload.Length + MaxPayload - 1) / MaxPayload);
 			if (count > 255) { throw new ArgumentException("Reply too long for 255 reports", "reply"); }
 			byte[][] toret = new byte[count][];
@@ -285,6 +287,7 @@ namespace SELBERO.DTM.USB
 			catch (UnauthorizedAccessException) { return request; }
 			foreach (string line in lines)
 			{
+				if (line == request) { return null; } // the request alone on its line: no answer
 				int eq = line.IndexOf('=');
 				if (eq < 0) { continue; }
 				if (line.Substring(0, eq) == request)

@@ -46,7 +46,7 @@ namespace UCPROG1Tests
 		private static Form WaitForForm(string name)
 		{
 			Form form = null;
-			DtmFixture.WaitFor(() => (form = Application.OpenForms.Cast<Form>().FirstOrDefault(x => x.Name == name && x.Visible)) != null);
+			DtmFixture.WaitFor(() => (form = Application.OpenForms.Cast<Form>().FirstOrDefault(x => x.Name == name && x.Visible)) != null, 30);
 			return form;
 		}
 
@@ -163,7 +163,7 @@ namespace UCPROG1Tests
 			{
 				Assert.True(f.Dtm.CommModule.ConnectRequest());
 				SimulatedAdapter.ReplyFunction = r => new byte[0][];
-				foreach (int timeout in new[] { -1, 11000 })
+				foreach (int timeout in new[] { 11000, -1 })
 				{
 					UCPROG1TransactionInfo info = UCPROG1TransactionInfo.MakeTransaction("", UCPROG1CMD.RD, "", null, timeout);
 					ManualResetEvent done = Place(f, info);

@@ -104,25 +104,6 @@ namespace UCPROG1Tests
 		}
 
 		[Fact]
-		public void PortAndTagAreStoredRestoredAndResetToDefaults()
-		{
-			Hashtable stored;
-			using (DtmFixture f = new DtmFixture("A1"))
-			{
-				f.Bo.WriteGUIValue(DATASET.DATASET_DEFAULT, (int)VAR.VarSerialPort, "A1");
-				f.Bo.WriteGUIValue(DATASET.DATASET_DEFAULT, (int)VAR.VarTag, "T1");
-				stored = f.Bo.SavePersistentData();
-			}
-			using (DtmFixture f = new DtmFixture("A1"))
-			{
-				f.Bo.LoadPersistentData(stored);
-				Assert.Equal(new[] { "A1", "T1" }, new[] { f.Value(VAR.VarSerialPort), f.Value(VAR.VarTag) });
-				f.Bo.WriteGUIValue(DATASET.DATASET_DEFAULT, (int)VAR.VarResetDtmToDefaults, 1);
-				Assert.Equal(new[] { "", "" }, new[] { f.Value(VAR.VarSerialPort), f.Value(VAR.VarTag) });
-			}
-		}
-
-		[Fact]
 		public void PortIsWritableWhileTheCommunicationIsSetAndReadOnlyWhenReleased()
 		{
 			using (DtmFixture f = new DtmFixture(""))

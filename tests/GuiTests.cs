@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -140,6 +141,32 @@ namespace UCPROG1Tests
 					WaitUi(() => Items(ports).Contains("C3 (3.1)"));
 					Assert.Equal(new[] { "use first available port", "B2 (2.0)", "C3 (3.1)" }, Items(ports));
 					Assert.Equal("B2 (2.0)", ports.Text);
+				}
+			});
+		}
+
+		[Fact]
+		public void PortAndTagAreStoredRestoredAndResetToDefaults()
+		{
+			Hashtable stored;
+			using (DtmFixture f = new DtmFixture("A1"))
+			{
+				f.Bo.WriteGUIValue(DATASET.DATASET_DEFAULT, (int)VAR.VarSerialPort, "A1");
+				f.Bo.WriteGUIValue(DATASET.DATASET_DEFAULT, (int)VAR.VarTag, "T1");
+				stored = f.Bo.SavePersistentData();
+			}
+			OnUiThread(() =>
+			{
+				using (DtmFixture f = new DtmFixture("A1"))
+				{
+					f.Bo.LoadPersistentData(stored);
+					Assert.Equal(new[] { "A1", "T1" }, new[] { f.Value(VAR.VarSerialPort), f.Value(VAR.VarTag) });
+					using (Form form = Open(f, 100))
+					{
+						Find<FlowLayoutPanel>(form).Controls.Cast<Button>().Single(b => b.Text == "Default").PerformClick();
+						Assert.Equal(new[] { "", "" }, new[] { f.Value(VAR.VarSerialPort), f.Value(VAR.VarTag) });
+						WaitUi(() => Find<TextBox>(form, "txtTag").Text == "" && Find<ComboBox>(form, "cmbSerialPort").Text == "use first available port");
+					}
 				}
 			});
 		}

@@ -59,10 +59,10 @@ namespace UCPROG1Tests
 			SimulatedAdapter.ReplyFunction = null;
 		}
 
-		/// <summary>Waits until the condition holds, at most ten seconds.</summary>
-		public static void WaitFor(Func<bool> condition)
+		/// <summary>Waits until the condition holds, at most ten seconds unless told otherwise.</summary>
+		public static void WaitFor(Func<bool> condition, int seconds = 10)
 		{
-			for (int i = 0; i < 200 && !condition(); i++)
+			for (int i = 0; i < seconds * 20 && !condition(); i++)
 				Thread.Sleep(50);
 			Assert.True(condition());
 		}

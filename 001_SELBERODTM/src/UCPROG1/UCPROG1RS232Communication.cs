@@ -421,7 +421,8 @@ namespace SELBERO.DTM.UCPROG1
 
       private bool ShowCommunicationWindow(clsAsyncJob job, bool bSynchronous)
       {
-         if (m_FrmCommunicationActive == null)
+         // Not for a transaction that a Cancel has already ended
+         if (m_FrmCommunicationActive == null && m_PendingData != null)
          {
             m_FrmCommunicationActive = new frmCommunicationActive(m_Comm.DTMModule.Resource, m_Comm.DTMModule.DtmDeviceName, m_Comm.BOModule.GetObject(DATASET.DTMINFO, (int)DTMINFOINDEXES.COMPORT).String, m_Timeout);
             m_FrmCommunicationActive.OnCancelClick += new EventHandler(this.OnCancelClick);
