@@ -270,7 +270,8 @@ namespace SELBERO.BaseUI.GenericControl
 		void IBindable.Bind(BaseBo bo)
 		{
 			Binder.Unwatch(this);
-			Binder.Watch(this, Binder.Var(bo, VariableName), v => TopIndex = Items.Add(v ?? ""), false);
+			// Newest line first, so it stays in view without a scroll: under Mono a scroll waits for its X expose event, which the DTM's other window threads can take, and the log freezes.
+			Binder.Watch(this, Binder.Var(bo, VariableName), v => Items.Insert(0, v ?? ""), false);
 		}
 	}
 }

@@ -78,7 +78,7 @@ namespace UCPROG1Tests
 						f.Bo.GetObject(DATASET.DATASET_DEFAULT, (int)VAR.VarLog).Value = "|Read: OK";
 					}).Wait();
 					WaitUi(() => log.Items.Count == 2);
-					Assert.Equal(new object[] { "-Write: NOP", "|Read: OK" }, log.Items.Cast<object>().ToArray());
+					Assert.Equal(new object[] { "|Read: OK", "-Write: NOP" }, log.Items.Cast<object>().ToArray());
 					clear.PerformClick();
 					Assert.Empty(log.Items);
 				}
