@@ -76,7 +76,7 @@ namespace UCPROG1Tests
 		}
 
 		[Fact]
-		public void ConnectFailsWithTheSetPortErrorForAnUnknownSerialOrNoAdapter()
+		public void ConnectFailsWithThePortErrorsForAnUnknownSerialNoAdapterOrABusyOne()
 		{
 			using (DtmFixture f = Fixture("A1", r => r))
 			{
@@ -87,6 +87,14 @@ namespace UCPROG1Tests
 				Assert.False(f.Dtm.CommModule.ConnectRequest());
 				Assert.Equal(new[] { "The USB port ZZ is not available.", "The USB port  is not available." }, f.Frame.Errors);
 				Assert.Empty(f.Frame.States);
+			}
+			using (DtmFixture f = Fixture("A1", r => r))
+			using (HidDeviceUCProg1 other = HidDeviceUCProg1.GetDeviceList().Single())
+			{
+				other.OpenDevice();
+				Assert.False(f.Dtm.CommModule.ConnectRequest());
+				Assert.Equal("The USB port  could not be opened.", f.Frame.Errors.Last());
+				Assert.Equal(new[] { "STATE_CONNECTING", "STATE_CLOSED" }, f.Frame.States);
 			}
 		}
 
@@ -123,7 +131,7 @@ namespace UCPROG1Tests
 		}
 
 		[Fact]
-		public void ErrorsEndAsAbortsAfterTheRetries()
+		public void ErrorsEndAsAbortsAfterTheRetriesAndAnAnsweredRetrySucceeds()
 		{
 			using (DtmFixture f = Fixture("A1", r => r))
 			{
@@ -137,6 +145,12 @@ namespace UCPROG1Tests
 				Assert.Equal(new[] { "<no response>", "RF Errorcode 3", "USB ERROR: WaitTimedOut" },
 					m_Log.Where(l => l.StartsWith("Read")).Select(l => l.Substring(7)).Distinct());
 				Assert.Equal(6, m_Log.Count(l => l == "Write: ID\r"));
+				int attempts = 0;
+				SimulatedAdapter.ReplyFunction = r => SimulatedAdapter.FrameReply(attempts++ == 0 ? "" : "4711", 1);
+				UCPROG1TransactionInfo retried = Request(f, UCPROG1TransactionInfo.MakeTransaction("", UCPROG1CMD.ID));
+				Assert.Equal(new object[] { COMMUNICATION_ERROR.NONE, "4711" }, new object[] { retried.CommError, retried.CmdResponseData });
+				SimulatedAdapter.ReplyFunction = r => new[] { new byte[] { 0, 1, 1, 9, 0, 65 } };
+				Assert.Equal(COMMUNICATION_ERROR.USER_ABORT, Request(f, UCPROG1TransactionInfo.MakeTransaction("", UCPROG1CMD.ID)).CommError);
 			}
 			using (RegistryKey key = Registry.CurrentUser.CreateSubKey(CREGBASE))
 				key.SetValue("USBRetryCount", "3");

@@ -120,6 +120,8 @@ namespace UCPROG1Tests
 			Assert.False(Write(c, "99"));
 			Assert.Equal(12, bo.On(1).Int);
 			Assert.Single(ev);
+			Assert.False(Read(c, "", Abort));
+			Assert.Equal(new[] { true, false }, ev);
 			Set(1, "");
 			Assert.Equal("ABC", Out(c));
 		}
@@ -341,7 +343,7 @@ namespace UCPROG1Tests
 			Assert.False(b.Work(1).Validity);
 			b = Rd("", "0510");
 			Assert.False(b.Work(1).Validity);
-			Assert.Equal(7, b.Work(2).Int);
+			Assert.Equal(0, b.Work(2).Int);
 			Assert.Equal(new int[9], Enumerable.Range(3, 9).Select(i => b.Work(i).Int).ToArray());
 			Trend(b, "SS2=0");
 			Assert.Equal(0, Rd("I", "0510").Work(13).Int);
@@ -393,10 +395,10 @@ namespace UCPROG1Tests
 		public void TransactionRequestFrame()
 		{
 			UCPROG1XMLConverter conv = new UCPROG1XMLConverter();
-			UCPROG1TransactionInfo t = UCPROG1TransactionInfo.MakeTransaction("R", UCPROG1CMD.TAG, "", "abc", 300);
+			UCPROG1TransactionInfo t = UCPROG1TransactionInfo.MakeTransaction("R", UCPROG1CMD.TAG, "", "a<\"&>b", 300);
 			Assert.True(conv.ConvertTransactionRequest(t));
 			XElement e = Frame(t.FieldbusFrameRequest, N + "DataExchangeRequest");
-			Assert.Equal(new[] { "R", "300", "TAG", "abc" }, Attrs(e, "communicationReference", "timeout", "cmd", "cmdrequestdata"));
+			Assert.Equal(new[] { "R", "300", "TAG", "a<\"&>b" }, Attrs(e, "communicationReference", "timeout", "cmd", "cmdrequestdata"));
 			t = UCPROG1TransactionInfo.MakeTransaction("R", UCPROG1CMD.ID);
 			Assert.True(conv.ConvertTransactionRequest(t));
 			e = Frame(t.FieldbusFrameRequest, N + "DataExchangeRequest");
@@ -407,14 +409,14 @@ namespace UCPROG1Tests
 		}
 
 		[Fact]
-		public void TransactionResponseFrameEscapesResponseData()
+		public void TransactionResponseFrameEscapesRequestAndResponseData()
 		{
 			UCPROG1XMLConverter conv = new UCPROG1XMLConverter();
-			UCPROG1TransactionInfo t = UCPROG1TransactionInfo.MakeTransaction("R", UCPROG1CMD.TAG, "", "x");
+			UCPROG1TransactionInfo t = UCPROG1TransactionInfo.MakeTransaction("R", UCPROG1CMD.TAG, "", "x\"&<");
 			t.SetCmdResponseData("a<\"&>'b");
 			Assert.True(conv.ConvertTransactionResponse(t));
 			XElement e = Frame(t.FieldbusFrameResponse, N + "DataExchangeResponse");
-			Assert.Equal(new[] { "R", "TAG", "x", "a<\"&>'b" }, Attrs(e, "communicationReference", "cmd", "cmdrequestdata", "cmdresponsedata"));
+			Assert.Equal(new[] { "R", "TAG", "x\"&<", "a<\"&>'b" }, Attrs(e, "communicationReference", "cmd", "cmdrequestdata", "cmdresponsedata"));
 			t = UCPROG1TransactionInfo.MakeTransaction("R", UCPROG1CMD.ID);
 			t.SetCmdResponseData("");
 			conv.ConvertTransactionResponse(t);
@@ -557,6 +559,7 @@ namespace UCPROG1Tests
 		[InlineData(1.3f, "1.30")]
 		[InlineData(-9999f, "-9999")]
 		[InlineData(-1.5f, "-1.50")]
+		[InlineData(-0.5f, "-0.50")]
 		public void FloatToUCPROG1StringTruncatesToTwoDecimals(float value, string text)
 		{
 			Set(1, value);

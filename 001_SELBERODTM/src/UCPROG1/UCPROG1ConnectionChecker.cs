@@ -75,10 +75,13 @@ namespace SELBERO.DTM.UCPROG1
             // from a finalizer; both paths then drop the references.
             if (disposing)
             {
-                if (m_FrmConnect != null)
+                // The window runs on its own thread, so it is told to close, as ConnectCheckDone does
+                lock (m_ConnectLockObject)
                 {
-                    m_FrmConnect.Close();
-                    m_FrmConnect.Dispose();
+                    if (m_FrmConnect != null)
+                    {
+                        m_FrmConnect.StartClose();
+                    }
                 }
                 ret = true;
             }
@@ -160,19 +163,26 @@ namespace SELBERO.DTM.UCPROG1
         /// <param name="state">nothing</param>
         private void ConnectWindowTreadStart(object state)
         {
+            frmConnect form;
             // Creating the form and hooking the cancel event under the lock keeps ConnectCheckDone
-            // from seeing a half-built window reference.
+            // from seeing a half-built window reference. A check that has already ended (state 0)
+            // gets no window.
             lock (m_ConnectLockObject)
             {
+                if (m_ConnectState == 0)
+                {
+                    return;
+                }
                 //create the connection window
                 m_FrmConnect = new frmConnect(m_Channel.DTMModule.Resource, m_Channel.DTMModule.DtmDeviceName,
                     m_Channel.BOModule.GetObject((CWBaseDefinitions.DATASET)DTMDataSetInstances.DATASET_InstanceInfo, (int)DTMInstanceInfoVariableOffset.DIT_DeviceName).String);
 
                 //register the connection cancel event handler
                 m_FrmConnect.CancelReceived += new EventHandler(FrmConnect_CancelReceived);
+                form = m_FrmConnect;
             }
             //and let the connection window thread run
-            Application.Run(m_FrmConnect);
+            Application.Run(form);
         }
 
         /// <summary>

@@ -144,7 +144,7 @@ namespace SELBERO.DTM.UCPROG1
          System.Threading.Monitor.Enter(m_CommLock);
          try
          {
-            ret = true;
+            ret = m_USBComm != null;
             if (m_USBComm == null)
             {
                findedPort = null;
@@ -307,6 +307,11 @@ namespace SELBERO.DTM.UCPROG1
                   retrycount = 0;
                   do
                   {
+                     lock (m_CommLock)
+                     {
+                        // A retry starts without the error of the attempt before, unless a Cancel has taken the transaction
+                        if (m_PendingData == pendingdata) { pendingdata.Info.CommError = COMMUNICATION_ERROR.NONE; }
+                     }
                      SendNextTransaction(pendingdata);
                      retrycount++;
                   } while (m_PendingData != null && retrycount < m_PendingRetryCountMax && pendingdata.Info.CommError != COMMUNICATION_ERROR.NONE);
@@ -317,6 +322,7 @@ namespace SELBERO.DTM.UCPROG1
                      {
                         pendingdata = null;
                      }
+                     m_PendingData = null;
                   }
 
                   if (pendingdata != null)
@@ -333,7 +339,11 @@ namespace SELBERO.DTM.UCPROG1
                // Thread should stop her work
                break;
             }
-            catch { }
+            catch
+            {
+               // A transaction that an exception has ended is answered as an abort, as a Cancel answers it
+               OnCancelClick(this, EventArgs.Empty);
+            }
          }
       }
 
@@ -351,7 +361,7 @@ namespace SELBERO.DTM.UCPROG1
 
          Tracer.TraceIn();
 
-         lock (m_CommLock)
+         lock (m_FrmCommunicationLock)
          {
             frm = m_FrmCommunicationActive;
             m_FrmCommunicationActive = null;
@@ -421,12 +431,15 @@ namespace SELBERO.DTM.UCPROG1
 
       private bool ShowCommunicationWindow(clsAsyncJob job, bool bSynchronous)
       {
-         // Not for a transaction that a Cancel has already ended
-         if (m_FrmCommunicationActive == null && m_PendingData != null)
+         lock (m_FrmCommunicationLock)
          {
-            m_FrmCommunicationActive = new frmCommunicationActive(m_Comm.DTMModule.Resource, m_Comm.DTMModule.DtmDeviceName, m_Comm.BOModule.GetObject(DATASET.DTMINFO, (int)DTMINFOINDEXES.COMPORT).String, m_Timeout);
-            m_FrmCommunicationActive.OnCancelClick += new EventHandler(this.OnCancelClick);
-            m_FrmCommunicationActive.Show();
+            // Not for a transaction that has already been answered or cancelled
+            if (m_FrmCommunicationActive == null && m_PendingData != null)
+            {
+               m_FrmCommunicationActive = new frmCommunicationActive(m_Comm.DTMModule.Resource, m_Comm.DTMModule.DtmDeviceName, m_Comm.BOModule.GetObject(DATASET.DTMINFO, (int)DTMINFOINDEXES.COMPORT).String, m_Timeout);
+               m_FrmCommunicationActive.OnCancelClick += new EventHandler(this.OnCancelClick);
+               m_FrmCommunicationActive.Show();
+            }
          }
 
          return true;
@@ -515,6 +528,11 @@ namespace SELBERO.DTM.UCPROG1
          if (transinfo.CmdRequestData != null)
          {
             length += transinfo.CmdRequestData.Length + 1;
+         }
+         else if (transinfo.Cmd == UCPROG1CMD.NULL)
+         {
+            // Only the CR
+            length = 1;
          }
 
          senddata = new byte[length];

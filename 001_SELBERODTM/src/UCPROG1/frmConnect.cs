@@ -169,6 +169,7 @@ namespace SELBERO.DTM.UCPROG1
 
 		private void btCancel_Click(object sender, System.EventArgs e)
 		{
+			m_Cancel = true;
 			// The close flag is raised only when a CancelReceived handler is attached. The
 			// button's Cancel DialogResult still closes a modal form on its own.
 			if (CancelReceived != null)

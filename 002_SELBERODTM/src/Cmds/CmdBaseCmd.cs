@@ -195,8 +195,7 @@ namespace SELBERO.DTM.Cmds
             }
             else
             {
-                // A short reply leaves the temperature variable unchanged; only the logged text
-                // falls back to "0".
+                bdata.Value = 0;
                 displaydata = "0";
             }
             SetTrendData(nowdatestr, "TEM", displaydata);

@@ -277,7 +277,7 @@ namespace SELBERO.DTM.Cmds
 			else
 			{
 				// Only read failures raise the callback; failed writes stay silent.
-				if(info.CmdRequestData == null)
+				if(info.CmdRequestData == null || (info.Cmd == UCPROG1CMD.NULL && info.StringCmd == info.CmdRequestData))
 				{
 					responseResult = false;
 					cbflag = true;

@@ -221,15 +221,15 @@ namespace SELBERO.DTM.UCPROG1
 
 				string strRequest = "";
 				strRequest = CXML_START;
-				// The attributes are joined without escaping, so CommRef and CmdRequestData end up
-				// in the frame exactly as given.
+				// The attributes are joined as given; only CmdRequestData is escaped, so quotes,
+				// ampersands and angle brackets in it cannot break the attribute.
 				strRequest += "<DataExchangeRequest communicationReference=\""+
 					uInfo.CommRef+"\""+" timeout=\""+ uInfo.Timeout.ToString()
 					+"\"" + " cmd=\""+uInfo.Cmd.ToString()+"\""+" "; 
 				// A null CmdRequestData leaves out the attribute, while an empty string writes it
 				// as cmdrequestdata="".
 				if (uInfo.CmdRequestData != null)
-					strRequest+="cmdrequestdata=\""+uInfo.CmdRequestData+"\"";
+					strRequest+="cmdrequestdata=\""+SecurityElement.Escape(uInfo.CmdRequestData)+"\"";
 				strRequest+="/>\n</FDT>";
 
 				uInfo.FieldbusFrameRequest=strRequest;
@@ -255,10 +255,9 @@ namespace SELBERO.DTM.UCPROG1
 				strResponse = CXML_START;
 				strResponse += "<DataExchangeResponse communicationReference=\""+uInfo.CommRef
 					+"\""+" cmd=\""+uInfo.Cmd.ToString()+"\""+" ";
-				// The request data is echoed into the response without escaping, unlike
-				// cmdresponsedata below.
+				// The request data is echoed into the response, escaped as cmdresponsedata below.
 				if (uInfo.CmdRequestData != null)
-					strResponse += "cmdrequestdata=\""+uInfo.CmdRequestData+"\" ";
+					strResponse += "cmdrequestdata=\""+SecurityElement.Escape(uInfo.CmdRequestData)+"\" ";
 
 				// SecurityElement.Escape turns quotes, ampersands and angle brackets into entities
 				// so the response data cannot break the attribute.
