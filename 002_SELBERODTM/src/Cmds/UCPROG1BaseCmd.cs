@@ -260,9 +260,10 @@ namespace SELBERO.DTM.Cmds
 			bool responseResult = false;
 			bool cbflag = false;
 			bool resetFlag = false;
+			bool readFlag = info.CmdRequestData == null || (info.Cmd == UCPROG1CMD.NULL && info.StringCmd == info.CmdRequestData);
 			if(info.CommError == CWBaseDefinitions.COMMUNICATION_ERROR.NONE)
 			{
-				if(info.CmdRequestData == null || (info.Cmd == UCPROG1CMD.NULL && info.StringCmd == info.CmdRequestData))
+				if(readFlag)
 				{
 					resetFlag = SetCmdData(info.CmdResponseData);
 					responseResult = resetFlag;
@@ -277,7 +278,7 @@ namespace SELBERO.DTM.Cmds
 			else
 			{
 				// Only read failures raise the callback; failed writes stay silent.
-				if(info.CmdRequestData == null || (info.Cmd == UCPROG1CMD.NULL && info.StringCmd == info.CmdRequestData))
+				if(readFlag)
 				{
 					responseResult = false;
 					cbflag = true;
