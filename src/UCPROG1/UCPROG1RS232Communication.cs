@@ -646,6 +646,9 @@ namespace SELBERO.DTM.UCPROG1
 
                      }
 
+                     // The lock is left for a moment between the reads, so that a Cancel can take it
+                     Thread.Sleep(1);
+
                      // this enables repeated monitor calls without interruption by socket timeouts
                   } while (m_FrmCommunicationActiveVisible && response.ReadStatus == HidDeviceData.ReadStatus.WaitTimedOut && pendingdata.Info.Timeout < 0);
 
