@@ -2,6 +2,7 @@ using System;
 using SELBERO.DTM.General;
 using System.Drawing;
 using CWBaseDefinitions;
+using SELBERO.DTM.UCPROG1;
  // Do not add a namespace
 using System.Runtime.InteropServices;
    // Do not change the following attributes
@@ -59,7 +60,7 @@ internal class DtmConsts
         // Info for catalog
 
         DeviceTypeInfo info = new DeviceTypeInfo(devname, CDEV_COMPANY, "", "", "", DTMACCESS.HARDWARE, CDEVDTM_VERSION, CDEV_DATE);
-        info.AddBusCategory("A12EA18C-3799-40B6-80F9-36A9E4CE51C3", "UC-PROG1", COMMTYPE.Communication);
+        info.AddBusCategory(UCPROG1Consts.CPROTID_UCPROG1, UCPROG1Consts.CPROTNAME_UCPROG1, COMMTYPE.Communication);
         info.AddLanguage(LANGUAGE_ID.English);
         info.AddLanguage(LANGUAGE_ID.German);
         info.SetIcon(datapath + @"\" + CDEV_ICON);

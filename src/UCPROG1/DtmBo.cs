@@ -70,16 +70,16 @@ namespace SELBERO.DTM.UCPROG1
 			AddObjectInt((int)VAR.VarDTMName, devdesc.DeviceName);
 
 			// 13: DTM Version
-			AddObjectInt((int)VAR.VarDTMVersion, "1.4.0.7");
+			AddObjectInt((int)VAR.VarDTMVersion, DtmConsts.CDEV_VERSION);
 
 			// 14: DTM Date
 			AddObjectInt((int)VAR.VarDTMDate, DtmConsts.CDEV_DATE.ToShortDateString());
 
 			// 20: Device Manufacturer
-			AddObjectInt((int)VAR.VarDeviceManufacturer, "DORDEVEL+QUADALIO GmbH", "", PERSISTENT.ALWAYS, -1, true);
+			AddObjectInt((int)VAR.VarDeviceManufacturer, DtmConsts.CDEV_COMPANY, "", PERSISTENT.ALWAYS, -1, true);
 
 			// 18: Device Type
-			AddObjectInt((int)VAR.VarDeviceType, "UC-PROG1-USB", "", PERSISTENT.ALWAYS, -1, true);
+			AddObjectInt((int)VAR.VarDeviceType, DtmConsts.CDEV_MODULE, "", PERSISTENT.ALWAYS, -1, true);
 
 			// 19: Device function
 			AddObjectInt((int)VAR.VarDeviceFunction, GetLangString(VAR.LabelDeviceDescription.ToString(), ""), "", PERSISTENT.ALWAYS, -1, true);

@@ -13,7 +13,7 @@ using SELBERO.DTM.USB;
 
 namespace SELBERO.DTM.UCPROG1
 {
-	[System.Runtime.InteropServices.Guid("C78BD9C8-13EE-46A6-9964-8B07338AF8CA")]
+	[System.Runtime.InteropServices.Guid(DtmConsts.CCLASSID)]
 	[System.Runtime.InteropServices.ComVisible(true)]
 	[System.Runtime.InteropServices.ProgId("QuasaVik.DtmMain")]
 	public class DtmMain : CWCommDTM
@@ -21,13 +21,13 @@ namespace SELBERO.DTM.UCPROG1
 		[System.Runtime.InteropServices.ComRegisterFunction]
 		public static void RegisterClass(string key)
 		{
-			CWBaseDTM.RegisterAll(key, "C78BD9C8-13EE-46A6-9964-8B07338AF8CA");
+			CWBaseDTM.RegisterAll(key, DtmConsts.CCLASSID);
 		}
 
 		[System.Runtime.InteropServices.ComUnregisterFunction]
 		private static void UnregisterClass(string key)
 		{
-			CWBaseDTM.UnregisterAll(key, "C78BD9C8-13EE-46A6-9964-8B07338AF8CA");
+			CWBaseDTM.UnregisterAll(key, DtmConsts.CCLASSID);
 		}
 
 		public DtmMain()
@@ -58,11 +58,11 @@ namespace SELBERO.DTM.UCPROG1
 			Tracer.TraceIn();
 
 			// first: initialize parameter info
-			ParameterInfo.Initialize(DtmDeviceName, "DORDEVEL+QUADALIO GmbH", CWBaseDefinitions.DTMACCESS.DI, "1.4.0.7", DtmConsts.CDEV_DATE);
+			ParameterInfo.Initialize(DtmDeviceName, DtmConsts.CDEV_COMPANY, CWBaseDefinitions.DTMACCESS.DI, DtmConsts.CDEV_VERSION, DtmConsts.CDEV_DATE);
 			ParameterInfo.Description = ((BaseBo)BOModule).GetLangString(VAR.LabelDeviceDescription.ToString(), "");
 			ParameterInfo.AddLanguage(CWBaseDefinitions.LANGUAGE_ID.LI_ENGLISH);
 			ParameterInfo.AddLanguage(CWBaseDefinitions.LANGUAGE_ID.LI_GERMAN);
-			ParameterInfo.AddBusCategory("A12EA18C-3799-40B6-80F9-36A9E4CE51C3", "UC-PROG1", CWBaseDefinitions.COMMTYPE.UNKNOWN);
+			ParameterInfo.AddBusCategory(UCPROG1Consts.CPROTID_UCPROG1, UCPROG1Consts.CPROTNAME_UCPROG1, CWBaseDefinitions.COMMTYPE.UNKNOWN);
 			ParameterInfo.Tag = BOModule.GetObject((int)CWBaseDefinitions.DATASET.DATASET_DEFAULT, (int)VAR.VarTag).String;
 
 			bResult = true;
@@ -81,30 +81,30 @@ namespace SELBERO.DTM.UCPROG1
 			// configuration
 			FuncInfo.AddStandardFunction(
 				CWBaseDefinitions.APPLIDS.FUNCDESC_ID_CONFIGURATION,		// enAppId
-				"", "", 100,
+				"", "", DtmConsts.CFUNCID_CONFIGURATION,
 				CWBaseDefinitions.STATUS.NOT_DEFINED,					// enStatus
 				CWBaseDefinitions.FEATURE.DEVICE_SETTING | CWBaseDefinitions.FEATURE.ADJUSTMENTS, // enFeature
 				"", "",													// category and order
 				CWBaseDefinitions.DATASET.DATASET_DEFAULT,				// section in which the function appears
-				"QuasaVik.ConfigurationControl");				// ProgId of the control
+				DtmConsts.CGUI_PROGID_CONFIGURATION);		// ProgId of the control
 
 			// monitor
 			FuncInfo.AddUserFunction(
 				((BaseBo)BOModule).GetLangString(VAR.MenuMonitor.ToString(), "#LogMonitor#"),	// name of the function in the application
 				"",																				// category and order
 				"",
-				200,
+				DtmConsts.CFUNCID_MONITOR,
 				CWBaseDefinitions.STATUS.NOT_DEFINED,											// enStatus
 				CWBaseDefinitions.FEATURE.DEVICE_SETTING,										// enFeature
 				"", "",																			// category and order
 				CWBaseDefinitions.DATASET.DATASET_DEFAULT,										// section in which the function appears
-				"QuasaVik.MonitorControl");												// ProgId of the control
+				DtmConsts.CGUI_PROGID_MONITOR);											// ProgId of the control
 			// help
 			FuncInfo.AddUserFunction(
 				((BaseBo)BOModule).GetLangString(VAR.MenuHelp.ToString(), "#Help...#"),			// name of the function in the application
 				"",															// category and order
 				"",
-				190,
+				DtmConsts.CFUNCID_HELP,
 				CWBaseDefinitions.STATUS.NOT_DEFINED,						// enStatus
 				CWBaseDefinitions.FEATURE.NONE,								// enFeature
 				"", "",														// category and order
@@ -115,12 +115,12 @@ namespace SELBERO.DTM.UCPROG1
 				((BaseBo)BOModule).GetLangString(VAR.LabelAbout.ToString(), "#About#"),			// name of the function in the application
 				"",															// category and order
 				"",
-				300,
+				DtmConsts.CFUNCID_ABOUT,
 				CWBaseDefinitions.STATUS.NOT_DEFINED,						// enStatus
 				CWBaseDefinitions.FEATURE.DEVICE_SETTING,					// enFeature
 				"", "",														// category and order
 				CWBaseDefinitions.DATASET.DATASET_DEFAULT,					// section in which the function appears
-				"QuasaVik.AboutControl");							// ProgId of the control
+				DtmConsts.CGUI_PROGID_ABOUT);						// ProgId of the control
 
 			bResult = true;
 			Tracer.TraceOut();
@@ -132,9 +132,9 @@ namespace SELBERO.DTM.UCPROG1
 		{
 			bool bResult = false;
 			string[] usSuppChannel = new string[1];
-			usSuppChannel[0] = "A12EA18C-3799-40B6-80F9-36A9E4CE51C3";
+			usSuppChannel[0] = UCPROG1Consts.CPROTID_UCPROG1;
 
-			AddChannel(new DtmChannel("UC-PROG1", this, CommModule, BOModule, usSuppChannel));
+			AddChannel(new DtmChannel(UCPROG1Consts.CPROTNAME_UCPROG1, this, CommModule, BOModule, usSuppChannel));
 
 			bResult = true;
 
@@ -201,8 +201,8 @@ namespace SELBERO.DTM.UCPROG1
 
 			string[] dList = null;
 
-			DtmInfo.Initialize("UC-PROG1-USB", "DORDEVEL+QUADALIO GmbH",
-				CWBaseDefinitions.DTMACCESS.DI, "1.4.0.7", DtmConsts.CDEV_DATE);
+			DtmInfo.Initialize(DtmConsts.CDEV_MODULE, DtmConsts.CDEV_COMPANY,
+				CWBaseDefinitions.DTMACCESS.DI, DtmConsts.CDEV_VERSION, DtmConsts.CDEV_DATE);
 			dList = ((BaseBo)BOModule).DeviceDescriptorList.GetDeviceNameList();
 			if (dList != null)
 			{

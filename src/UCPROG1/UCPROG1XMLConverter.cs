@@ -80,7 +80,7 @@ namespace SELBERO.DTM.UCPROG1
 		/// <returns>the protocol-id</returns>
 		public override string ProtocolId()
 		{
-			return "A12EA18C-3799-40B6-80F9-36A9E4CE51C3";
+			return UCPROG1Consts.CPROTID_UCPROG1;
 		}
 
 

@@ -8,8 +8,8 @@ namespace SELBERO.DTM.UI.Container
     /// <summary>
     /// Summary description for ctrlAbout.
     /// </summary>
-    [System.Runtime.InteropServices.ProgId("QuasaVik.AboutControl"),
-    System.Runtime.InteropServices.Guid("FFECA429-BA4C-4778-85EB-FE2C972B1321"),
+    [System.Runtime.InteropServices.ProgId(DtmConsts.CGUI_PROGID_ABOUT),
+    System.Runtime.InteropServices.Guid(DtmConsts.CGUI_CLASSID_ABOUT),
     System.Runtime.InteropServices.ComVisible(true)]
     public class ctrlAbout : PF.BaseUi.UI.Container.ctrlBaseContainerWithTree
     {

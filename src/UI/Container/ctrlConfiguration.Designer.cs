@@ -8,8 +8,8 @@ namespace SELBERO.DTM.UI.Container
     /// <summary>
     /// Summary description for ctrlConfiguration.
     /// </summary>
-    [System.Runtime.InteropServices.ProgId("QuasaVik.ConfigurationControl"),
-    System.Runtime.InteropServices.Guid("79E57C09-A929-4918-8EDB-B2DFD474A3E0"),
+    [System.Runtime.InteropServices.ProgId(DtmConsts.CGUI_PROGID_CONFIGURATION),
+    System.Runtime.InteropServices.Guid(DtmConsts.CGUI_CLASSID_CONFIGURATION),
     System.Runtime.InteropServices.ComVisible(true)]
     public class ctrlConfiguration : PF.BaseUi.UI.Container.ctrlBaseContainerWithTree
     {

@@ -8,8 +8,8 @@ namespace SELBERO.DTM.UI.Container
 	/// <summary>
 	/// Summary description for ctrlMonitor.
 	/// </summary>
-	[System.Runtime.InteropServices.ProgId("QuasaVik.MonitorControl"),
-	System.Runtime.InteropServices.Guid("D6187DAE-53F5-49AA-B4D4-210635E46C41"),
+	[System.Runtime.InteropServices.ProgId(DtmConsts.CGUI_PROGID_MONITOR),
+	System.Runtime.InteropServices.Guid(DtmConsts.CGUI_CLASSID_MONITOR),
 	System.Runtime.InteropServices.ComVisible(true)]
     public class ctrlMonitor : SELBERO.BaseUI.Container.FDTBaseContainerControl
     {
