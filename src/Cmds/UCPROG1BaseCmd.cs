@@ -148,7 +148,7 @@ namespace SELBERO.DTM.Cmds
 				}
 				else
 				{
-					trsn =UCPROG1TransactionInfo.MakeTransaction(commref, m_Cmd, m_StringCmd, (string)null, m_ReadTimeout);
+					trsn =UCPROG1TransactionInfo.MakeTransaction(commref, m_Cmd, m_StringCmd, null, m_ReadTimeout);
 				}
 			}
 			else

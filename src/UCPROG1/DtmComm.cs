@@ -52,7 +52,7 @@ namespace SELBERO.DTM.UCPROG1
 				bResult = m_UCPROG1Comm.SetPort(portToUse);
 				if (!bResult)
 				{
-					((DtmBo)BOModule).ErrorMessage(VAR.MsgSetPortError.ToString(), portToUse.ToString() + " ");
+					((DtmBo)BOModule).ErrorMessage(VAR.MsgSetPortError.ToString(), portToUse + " ");
 				}
 
 				if (bResult)
@@ -62,7 +62,7 @@ namespace SELBERO.DTM.UCPROG1
 					if (!bResult)
 					{
 						FDTStateChangeRequest(CWBaseDefinitions.FDT_STATE.STATE_CLOSED);
-						((DtmBo)BOModule).ErrorMessage(VAR.MsgOpenPortError.ToString(), portToUse.ToString() + " ");
+						((DtmBo)BOModule).ErrorMessage(VAR.MsgOpenPortError.ToString(), portToUse + " ");
 					}
 				}
 

@@ -43,9 +43,8 @@ namespace SELBERO.DTM.UCPROG1
 			IComponent sdkManager = Components.GetComponent("SDKManager");
 			if (sdkManager is ICompModuleProvider2)
 			{
-				ICompModuleProvider2 mp = (sdkManager as ICompModuleProvider2);
-				Type moduleType = typeof(CodeWrights.SDKModule.LabelModule.LabelModuleBase);
-				mp.StartModule("LabelModule", moduleType, "", 0);
+				ICompModuleProvider2 mp = sdkManager as ICompModuleProvider2;
+				mp.StartModule("LabelModule", typeof(CodeWrights.SDKModule.LabelModule.LabelModuleBase), "", 0);
 			}
 
 			Tracer.TraceOut();

@@ -123,7 +123,7 @@ namespace SELBERO.DTM.UCPROG1
                         // Search mode accepts the read ID when it contains any "|"-separated entry
                         // of the expected list.
                         string devid = m_DeviceId;
-                        errmsg = "Device ID(" + m_ReadDeviceId.ToString() + ") invalid";
+                        errmsg = "Device ID(" + m_ReadDeviceId + ") invalid";
 
                         do
                         {
@@ -140,7 +140,7 @@ namespace SELBERO.DTM.UCPROG1
                     {
                         if (m_DeviceId != m_ReadDeviceId)
                         {
-                            errmsg = "Device ID(" + m_ReadDeviceId.ToString() + ") invalid";
+                            errmsg = "Device ID(" + m_ReadDeviceId + ") invalid";
                         }
                     }
                     if (errmsg != "")
