@@ -122,7 +122,7 @@ namespace SELBERO.DTM.UCPROG1
 			// first: the "root" menu
 			PrintRootMenu devConfigMenu = new PrintRootMenu(Tracer, VAR.MenuConfiguration.ToString());
 			PrintMenu devOverviewMenu = null;
-			PrintMenu prManufacturerMenu = null;
+			PrintMenu prGroupMenu = null;
 			PrintMenu prUserAreaMenu = null;
 
 			// let the node be managed by the layer
@@ -134,25 +134,25 @@ namespace SELBERO.DTM.UCPROG1
 			devOverviewMenu = new PrintMenu(Tracer, VAR.MenuOverview.ToString());
 			devConfigMenu.AddSubNode(devOverviewMenu);
 
-			prManufacturerMenu = new PrintMenu(Tracer, VAR.LabelSensorInfo.ToString());
-			prManufacturerMenu.AddSubNode(new PrintVariable(Tracer, VAR.VarDeviceManufacturer.ToString()));
-			prManufacturerMenu.AddSubNode(new PrintVariable(Tracer, VAR.VarDeviceType.ToString()));
-			prManufacturerMenu.AddSubNode(new PrintVariable(Tracer, VAR.VarDeviceFunction.ToString()));
-			prManufacturerMenu.AddSubNode(new PrintVariable(Tracer, VAR.VarDevicePartNumber.ToString()));
-			devOverviewMenu.AddSubNode(prManufacturerMenu);
+			prGroupMenu = new PrintMenu(Tracer, VAR.LabelSensorInfo.ToString());
+			prGroupMenu.AddSubNode(new PrintVariable(Tracer, VAR.VarDeviceManufacturer.ToString()));
+			prGroupMenu.AddSubNode(new PrintVariable(Tracer, VAR.VarDeviceType.ToString()));
+			prGroupMenu.AddSubNode(new PrintVariable(Tracer, VAR.VarDeviceFunction.ToString()));
+			prGroupMenu.AddSubNode(new PrintVariable(Tracer, VAR.VarDevicePartNumber.ToString()));
+			devOverviewMenu.AddSubNode(prGroupMenu);
 
 			prUserAreaMenu = new PrintMenu(Tracer, VAR.MenuConfiguration.ToString());
 			devOverviewMenu.AddSubNode(prUserAreaMenu);
 
 			// menu used to print parameter that are user specified
-			prManufacturerMenu = new PrintMenu(Tracer, VAR.LabelUserSpecificInfo.ToString());
-			prManufacturerMenu.AddSubNode(new PrintVariable(Tracer, VAR.VarTag.ToString()));
-			prUserAreaMenu.AddSubNode(prManufacturerMenu);
+			prGroupMenu = new PrintMenu(Tracer, VAR.LabelUserSpecificInfo.ToString());
+			prGroupMenu.AddSubNode(new PrintVariable(Tracer, VAR.VarTag.ToString()));
+			prUserAreaMenu.AddSubNode(prGroupMenu);
 
 			// comm group
-			prManufacturerMenu = new PrintMenu(Tracer, VAR.LabelRs232Communication.ToString());
-			prManufacturerMenu.AddSubNode(new PrintVariable(Tracer, VAR.VarSerialPort.ToString()));
-			prUserAreaMenu.AddSubNode(prManufacturerMenu);
+			prGroupMenu = new PrintMenu(Tracer, VAR.LabelRs232Communication.ToString());
+			prGroupMenu.AddSubNode(new PrintVariable(Tracer, VAR.VarSerialPort.ToString()));
+			prUserAreaMenu.AddSubNode(prGroupMenu);
 
 			SetAvailablePorts();
 

@@ -205,8 +205,8 @@ namespace SELBERO.DTM.UCPROG1
 			dList = ((BaseBo)BOModule).DeviceDescriptorList.GetDeviceNameList();
 			if (dList != null)
 			{
-				for (int variable = 0; variable < dList.Length; variable++)
-					DtmInfo.AddDeviceType(DtmConsts.GetDTMInfo(dList[variable], DtmDataPath));
+				for (int i = 0; i < dList.Length; i++)
+					DtmInfo.AddDeviceType(DtmConsts.GetDTMInfo(dList[i], DtmDataPath));
 			}
 
 			Tracer.TraceOut();

@@ -213,18 +213,18 @@ namespace SELBERO.DTM.UCPROG1
         /// <param name="info">the executed transaction response</param>
         private void OnTransactionResponse(UCPROG1TransactionInfo info)
         {
-            bool sendfurthercmd = false;
+            bool checkdone = false;
 
             // A non-empty reply with no communication error ends the check as successful; the flag
             // then skips the retry block so no further request is sent.
             if ((info.CommError == CWBaseDefinitions.COMMUNICATION_ERROR.NONE) && (info.CmdResponseData != null) && (info.CmdResponseData.Length>0))
             {
                 ConnectCheckDone(true);
-                sendfurthercmd = true;
+                checkdone = true;
             }
             //send again, if still needed
             //in this special case, since the verification executes quite fast: no info about error should be given
-            if (!sendfurthercmd)
+            if (!checkdone)
             {
                 bool cancel = false;
                 int step = 0;

@@ -573,14 +573,14 @@ namespace SELBERO.DTM.UCPROG1
       private void SendNextTransaction(UCPROG1TransactionData pendingdata)
       {
          bool readResponse = false;
-         string senddatastr = "";
+         string logdatastr = "";
          int maxrcvcount=0;
          byte[] senddata = GetSendData(pendingdata.Info, out maxrcvcount);
 
          if (senddata != null)
          {
-            senddatastr = ToolFunctions.ByteToString(senddata);
-            if (senddatastr != "") { DoLog("Write: " + senddatastr); }
+            logdatastr = ToolFunctions.ByteToString(senddata);
+            if (logdatastr != "") { DoLog("Write: " + logdatastr); }
 
             int eolMissTime = pendingdata.Info.Timeout;
             // Timeouts of 200ms or less are replaced by 400ms
@@ -620,7 +620,7 @@ namespace SELBERO.DTM.UCPROG1
 
                byte[] fullrcvdata = null;
 
-               int numberOfReceivedBytes = 0;
+               int numberOfReceivedResponses = 0;
                while (true)
                {
                   readResponse = false;
@@ -751,18 +751,18 @@ namespace SELBERO.DTM.UCPROG1
                            }
 
                            responsedatastr = ToolFunctions.ByteToString(responseDataArray);
-                           senddatastr = responsedatastr;
-                           senddatastr += "<CR>";
+                           logdatastr = responsedatastr;
+                           logdatastr += "<CR>";
 
                            if (responseDataArray.Length == 1)
                            {
-                              senddatastr += " (HEX=" + responseDataArray[0].ToString("X2") + ")";
+                              logdatastr += " (HEX=" + responseDataArray[0].ToString("X2") + ")";
                            }
 
                         }
                         else
                         {
-                           senddatastr = "<CR>";
+                           logdatastr = "<CR>";
                         }
 
 
@@ -770,14 +770,14 @@ namespace SELBERO.DTM.UCPROG1
                         if (maxrcvcount == 0)
                         {
                            pendingdata.Info.SetCmdResponseData(responsedatastr);
-                           numberOfReceivedBytes++;
+                           numberOfReceivedResponses++;
                         }
                         else
                         {
                            string[] responseParts;
 
                            responseParts = responsedatastr.Split('\r');
-                           senddatastr = "";
+                           logdatastr = "";
                            try
                            {
                               foreach (string data in responseParts)
@@ -790,7 +790,7 @@ namespace SELBERO.DTM.UCPROG1
                            if (responseParts.Length >= maxrcvcount)
                            {
                               pendingdata.Info.SetCmdResponseData(responsedatastr);
-                              numberOfReceivedBytes = maxrcvcount + 1;
+                              numberOfReceivedResponses = maxrcvcount + 1;
                            }
                         }
 
@@ -799,7 +799,7 @@ namespace SELBERO.DTM.UCPROG1
                   }
                   else
                   {
-                     senddatastr = errorMessage;
+                     logdatastr = errorMessage;
                      // Transaction aborted
                      if (pendingdata.Info.Cmd != UCPROG1CMD.RADIO_OUT)
                      {
@@ -832,12 +832,12 @@ namespace SELBERO.DTM.UCPROG1
                   }
 
                   {
-                     if (senddatastr != "")
+                     if (logdatastr != "")
                      {
-                        DoLog("Read : " + senddatastr);
+                        DoLog("Read : " + logdatastr);
                      }
 
-                     if (pendingdata.Info.CommError != COMMUNICATION_ERROR.NONE || numberOfReceivedBytes > maxrcvcount)
+                     if (pendingdata.Info.CommError != COMMUNICATION_ERROR.NONE || numberOfReceivedResponses > maxrcvcount)
                      {
                         // transmission complete
                         break;

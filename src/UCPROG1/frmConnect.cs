@@ -21,14 +21,14 @@ namespace SELBERO.DTM.UCPROG1
 		private System.Windows.Forms.Label lblRetries;
 		private System.ComponentModel.IContainer components;
 		private bool m_Cancel=false;
-		private int m_RetryCount;
+		private int m_TickCount;
 		private string m_RetryString="";
 		private System.Windows.Forms.Timer timUpdate;
         private SELBERO.PF.BaseUi.UI.Controls.ctrlHeaderControl ctrlHeader;
 		/// <summary>
 		/// At 200 ms per tick, this forces the form closed after 2000 seconds, about 33 minutes.
 		/// </summary>
-		private const int CMAX_RETRIES = 10000;
+		private const int CMAX_TICKS = 10000;
 		/// <summary>
 		/// StartClose and a handled cancel only set this flag. The form closes on the next timer
 		/// tick on the UI thread, within about 200 ms.
@@ -185,9 +185,9 @@ namespace SELBERO.DTM.UCPROG1
 		{
 			// This counts 200 ms timer ticks, not connection attempts, so the label reads 5 after
 			// one second.
-			m_RetryCount++;
+			m_TickCount++;
 
-			if (m_RetryCount >= CMAX_RETRIES)
+			if (m_TickCount >= CMAX_TICKS)
 			{
 				m_CloseFlag = true;
 			}
@@ -199,7 +199,7 @@ namespace SELBERO.DTM.UCPROG1
 			}
 			else
 			{
-				lblRetries.Text = m_RetryString.Replace("%s1",m_RetryCount.ToString());
+				lblRetries.Text = m_RetryString.Replace("%s1",m_TickCount.ToString());
 				lblRetries.Refresh();
 			}
 		}

@@ -13,7 +13,7 @@ namespace SELBERO.DTM.UI.Container
 	System.Runtime.InteropServices.ComVisible(true)]
     public class ctrlMonitor : SELBERO.BaseUI.Container.FDTBaseContainerControl
     {
-        #region GeneratedMonitorCode
+        #region Component Designer generated code
 		private System.Windows.Forms.Panel panelBottom;
 		private SELBERO.BaseUI.GenericControl.BaseLogListBox lstLog;
 		private SELBERO.BaseUI.GenericControl.BaseButton btMonitorClear;
