@@ -698,7 +698,7 @@ namespace SELBERO.DTM.UCPROG1
 
                      for (int chlidx = 0; chlidx < responseDataArray.Length; chlidx++)
                      {
-                        responseDataArray[chlidx] = response.Data[5 + chlidx];
+                        responseDataArray[chlidx] = response.Data[HidDeviceUCProg1.REPORT_HEADER_LENGTH + chlidx];
                      }
                      if (fullrcvdata == null)
                      {
